@@ -47,9 +47,9 @@ namespace PSRDtmLib
     #region Stand-in classes
 
     /// <summary>
-    /// Hands out the project's DTMs as a collection.
+    /// The project's DTMs; it hands itself out as their collection.
     /// </summary>
-    public class StandInDtmRoot : IPServerDtmRoot
+    public class StandInDtmRoot : IPServerDtmRoot, IPServerDtms
     {
         private List<IPServerDtm> _dtms                                 = null;
 
@@ -58,24 +58,14 @@ namespace PSRDtmLib
             _dtms                                                       = dtmElements.Select(_element => (IPServerDtm)new StandInDtm(_element)).ToList();
         }
 
-        public void Dtms(ref object dtmCollection)
-        {
-            dtmCollection                                               = new StandInDtms(_dtms);
-        }
-    }
-
-    public class StandInDtms : IPServerDtms
-    {
-        private List<IPServerDtm> _dtms                                 = null;
-
-        public StandInDtms(List<IPServerDtm> dtms)
-        {
-            _dtms                                                       = dtms;
-        }
-
         public int Count
         {
             get { return _dtms.Count; }
+        }
+
+        public void Dtms(ref object dtmCollection)
+        {
+            dtmCollection                                               = this;
         }
 
         public IEnumerator GetEnumerator()

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
-using UnityAccessBrick;
 using UnityAccessBrick.Exceptions;
 using UnityAccessBrick.Objects;
 using Xunit;
