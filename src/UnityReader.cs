@@ -207,12 +207,12 @@ namespace UnityAccessBrick
                 _dtmInfo.DTMType                                        = ConvertDTMType(_dtm.DtmType);
 
                 string _xmlParam                                        = "";
-                bool _btmUnvalid                                        = false;
+                bool _dtmInvalid                                        = false;
                 try
                 {
                     // The validity flag is read but not copied into the result; only the XML is
                     // kept.
-                    _dtm.GetControlParameter(ref _xmlParam, ref _btmUnvalid);
+                    _dtm.GetControlParameter(ref _xmlParam, ref _dtmInvalid);
                 }
                 catch (System.Exception)
                 {
